@@ -63,7 +63,7 @@ public class TankBehaviour : ZombieBehaviour
 #pragma warning disable S1067
         if (IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * 0.5f), right)
             || IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * 1.5f), right)
-            || IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * MinLandingVelocity), right)
+            || IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * 2.5f), right)
             || IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * 3.5f), right))
 #pragma warning restore S1067
         {

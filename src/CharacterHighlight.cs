@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>The outline of a selected character.</summary>
+public class CharacterHighlight : MonoBehaviour
+{
+}
