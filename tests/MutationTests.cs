@@ -118,6 +118,11 @@ public class MutationTests
 		zombie.StopSpit();
 		Assert.Equal((Left, MoveSpeed.Walk, false), (zombie.Mover.Orientation, zombie.Mover.CurrentSpeed, zombie.Frozen));
 		Assert.Equal(MutationType.None, zombie.Mutation.EffectType);
+		// Walking again ends the series of spits: the next one comes back to its own facing.
+		zombie.Mover.Orientation = Vector3.forward;
+		zombie.Mutate(Scene.Spit);
+		zombie.StopSpit();
+		Assert.Equal(Vector3.forward, zombie.Mover.Orientation);
 	}
 
 	[Fact]

@@ -88,6 +88,8 @@ public class ZombieTests
 		Scene.Enter(biter.Vision, near);
 		Assert.Equal((BehaviourState.Charging, MoveSpeed.Run), (charger.State, charger.Mover.CurrentSpeed));
 		Assert.Same(far.transform, charger.Attacker.Target);
+		Scene.Frames(0.02f, charger);
+		Assert.Equal(AttackerState.Idle, charger.Attacker.State);
 		Assert.Equal(BehaviourState.Idle, biter.State);
 		Assert.Same(near.transform, biter.Attacker.Target);
 	}
