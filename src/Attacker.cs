@@ -111,11 +111,15 @@ public class Attacker : MonoBehaviour
 		if (HitMultipleTargets)
 		{
 			float damage = Damage;
+			Vector3 origin = AttackOrigin.position;
+			Tag enemies = Behaviour.EnemyTag;
 			Health[] others = FindObjectsOfType<Health>()
-				.Where(other => other.transform != Target && !other.IsDead && other.gameObject.HasAnyTags(Behaviour.EnemyTag))
-				.Where(other => Vector3.Distance(AttackOrigin.position, other.transform.position) <= DamageRange)
-				.OrderBy(other => Vector3.Distance(AttackOrigin.position, other.transform.position))
+				.Where(other => other.transform != Target && !other.IsDead && other.gameObject.HasAnyTags(enemies))
+				.Select(other => (other, distance: Vector3.Distance(origin, other.transform.position)))
+				.Where(near => near.distance <= DamageRange)
+				.OrderBy(near => near.distance)
 				.Take(MaxTargets - 1)
+				.Select(near => near.other)
 				.ToArray();
 			foreach (Health other in others)
 			{

@@ -127,8 +127,9 @@ public class Mover : MonoBehaviour
 	/// <summary>Lowers the speed toward the target's by rate a second, each fixed frame, then calls back.</summary>
 	public void DecelerateTo(MoveSpeed target, float rate, Action onReached = null)
 	{
-		Speed = Math.Max(Speed - rate * Time.fixedDeltaTime, GetSpeed(target));
-		if (Speed <= GetSpeed(target))
+		float targetSpeed = GetSpeed(target);
+		Speed = Math.Max(Speed - rate * Time.fixedDeltaTime, targetSpeed);
+		if (Speed <= targetSpeed)
 		{
 			SetSpeed(target, false);
 			onReached?.Invoke();
