@@ -241,6 +241,7 @@ public class ZombieBehaviour : CharacterBehaviour
 		if(Frozen || (Mutation.EffectType == MutationType.Scream && DamagedTimer.Started))
 		{
 			DamagedTimer.Stop();
+			State = BehaviourState.Idle;
 			return;
 		}
 		if(DamagedTimer.IsComplete())
@@ -510,6 +511,11 @@ public class ZombieBehaviour : CharacterBehaviour
 
 			ComponentSingleton<EndGameCondition>.Instance.ZombiesRemainingCondition.Add(gameObject);
 			ComponentSingleton<EndGameCondition>.Instance.ZombiesRemainingCondition.WakeZombie();
+			// OnVisible skipped it while static; OnInvisible will count it out once awake.
+			if(AnimationController.Animator.Renderer.isVisible)
+			{
+				ComponentSingleton<GameSoundManager>.Instance.AddZombieToAmbient();
+			}
 		}
 	}
 	Vector3 wakeOrientation;
@@ -829,9 +835,8 @@ public class ZombieBehaviour : CharacterBehaviour
 	}
 	public override void OnDamage(Parameters lastDamages = null)
 	{
-		// && binds tighter than ||, so a static zombie enters even when lastDamages is null, and
-		// the GetValue calls below then run on null.
-		if(lastDamages != null && !Frozen && gameObject.activeInHierarchy || IsStatic)
+		// With damage parameters, a static zombie enters even when frozen or inactive.
+		if(lastDamages != null && (!Frozen && gameObject.activeInHierarchy || IsStatic))
 		{
 			if (IsStatic)
 			{
@@ -976,8 +981,8 @@ public class ZombieBehaviour : CharacterBehaviour
 		Decelerating = false;
 		RunTimer.Start(mutation.Duration);
 		Attacker.ResetAttack();
-		// Keep the pre-run attack range so StartDecelerating can put it back. This is a separate
-		// field from the public DefaultAttackRange.
+		// Keep the pre-run attack range so StartDecelerating and StopRunning can put it back. This
+		// is a separate field from the public DefaultAttackRange.
 		defaultAttackRange = Attacker.AttackRange;
 		Attacker.AttackRange = mutation.AttackRange;
 		DefaultSpeed = MoveSpeed.Sprint;
@@ -990,8 +995,8 @@ public class ZombieBehaviour : CharacterBehaviour
 			Mover.Move(DefaultSpeed, false);
 		}
 		EnableSenses(true);
-		// The run mutation changes the fall death threshold, and nothing in this class puts it
-		// back.
+		// The run mutation changes the fall death threshold; StopRunning puts it back.
+		defaultDeathVelocityThreshold = FallDamage.DeathVelocityThreshold;
 		FallDamage.DeathVelocityThreshold = mutation.DeathVelocityThreshold;
 	}
 	public bool CanStartRunning()
@@ -1209,6 +1214,9 @@ public class ZombieBehaviour : CharacterBehaviour
 
 	public void StopRunning()
 	{
+		Attacker.AttackRange = defaultAttackRange;
+		FallDamage.DeathVelocityThreshold = defaultDeathVelocityThreshold;
+		InitializeDefaultSpeed();
 		startRunTimer.Stop();
 		RunTimer.Stop();
 		runTimeout = false;
@@ -1315,6 +1323,7 @@ public class ZombieBehaviour : CharacterBehaviour
 	private Vector3? sprintAttackPos = null;
 	private int sacrificeDnaReward = 0;
 	private float defaultAttackRange;
+	private float defaultDeathVelocityThreshold;
 
 	public override void CancelMutationEffect()
 	{
@@ -1390,10 +1399,12 @@ public class ZombieBehaviour : CharacterBehaviour
 		Color defaultColor;
 		bool grabTargetOnAttack;
 		int defaultLayer;
+		float deathVelocityThreshold;
 
 		public void Save(ZombieBehaviour component)
 		{
 			base.Save(component);
+			deathVelocityThreshold = component.FallDamage.DeathVelocityThreshold;
 			// Saved layer is taken at Save time, so it is correct only if Save runs before
 			// SetStatic swaps in the invisible layer.
 			defaultLayer = component.gameObject.layer;
@@ -1420,6 +1431,7 @@ public class ZombieBehaviour : CharacterBehaviour
 			// saved by the runner effect is left as it was.
 			component.DefaultAttackRange = 0;
 			component.GrabTargetOnAttack = grabTargetOnAttack;
+			component.FallDamage.DeathVelocityThreshold = deathVelocityThreshold;
 			component.runTimeout = false;
 			component.alreadySpitting = false;
 			component.Decelerating = false;

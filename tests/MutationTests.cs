@@ -9,7 +9,7 @@ public class MutationTests
 	public void A_runner_sprints_with_the_runner_range_then_slows_to_a_walk_or_stops_at_once_in_the_air()
 	{
 		ZombieBehaviour runner = Scene.Zombie(0), airborne = Scene.Zombie(0);
-		float range = runner.Attacker.AttackRange;
+		float range = runner.Attacker.AttackRange, threshold = runner.FallDamage.DeathVelocityThreshold;
 		runner.Mutate(Scene.Runner);
 		airborne.Mutate(Scene.Runner);
 		Assert.Equal((MoveSpeed.Sprint, Scene.Runner.AttackRange), (runner.Mover.CurrentSpeed, runner.Attacker.AttackRange));
@@ -18,11 +18,13 @@ public class MutationTests
 		Assert.True(runner.CanStartRunning());
 		airborne.Mover.Fall();
 		Scene.Frames(Scene.Runner.Duration - 0.95f, runner, airborne);
-		Assert.Equal(MutationType.None, airborne.Mutation.EffectType);
+		Assert.Equal((MutationType.None, range, threshold), (airborne.Mutation.EffectType, airborne.Attacker.AttackRange, airborne.FallDamage.DeathVelocityThreshold));
 		Assert.True(runner.Decelerating);
 		Assert.Equal(("RunnerStop", range), (runner.ZombieAnimation.Playing, runner.Attacker.AttackRange));
 		Scene.Frames(1.1f, runner);
-		Assert.Equal((MoveSpeed.Walk, MutationType.None), (runner.Mover.CurrentSpeed, runner.Mutation.EffectType));
+		Assert.Equal((MoveSpeed.Walk, MutationType.None, threshold), (runner.Mover.CurrentSpeed, runner.Mutation.EffectType, runner.FallDamage.DeathVelocityThreshold));
+		runner.OnAttackStop();
+		Assert.Equal(MoveSpeed.Walk, runner.Mover.CurrentSpeed);
 	}
 
 	[Fact]
@@ -61,8 +63,12 @@ public class MutationTests
 		Assert.Equal(zombie.transform.position + scream.OriginOffset, Spawned(zombie, "Scream").Single().transform.position);
 		Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.gameObject.name == "ScreamEffect" && t.position == zombie.transform.position);
 		Assert.Equal((true, MoveableState.Stand), (zombie.Frozen, zombie.Mover.State));
-		Scene.Frames(scream.ScreamDuration + 0.05f, zombie);
+		ZombieBehaviour hurt = Sleeper(40);
+		hurt.Mutate(Scene.Screamer);
+		hurt.Health.Damage(1, Scene.Human(37).transform, DamageType.Melee);
+		Scene.Frames(scream.ScreamDuration + 0.05f, zombie, hurt);
 		Assert.Equal((false, MoveSpeed.Walk, MutationType.None), (zombie.Frozen, zombie.Mover.CurrentSpeed, zombie.Mutation.EffectType));
+		Assert.Equal((BehaviourState.Idle, MoveSpeed.Walk), (hurt.State, hurt.Mover.CurrentSpeed));
 	}
 
 	[Fact]

@@ -59,6 +59,9 @@ public class ZombieTests
 			Assert.Contains(zombie.gameObject, Zombies.Remaining);
 		}
 		Assert.Equal(statics - 3, Zombies.StaticCount);
+		ZombieBehaviour unhurt = Sleeper();
+		unhurt.OnDamage();
+		Assert.True(unhurt.IsStatic);
 		Assert.True(seeing.Frozen);
 		Assert.Equal(MoveSpeed.Walk, hurt.Mover.CurrentSpeed);
 	}
