@@ -74,8 +74,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float hp = base.Health.Hp;
-			return hp;
+			return base.Health.Hp;
 		}
 		set
 		{
@@ -89,8 +88,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float maxFallHeight = base.FallDamage.MaxFallHeight;
-			return maxFallHeight;
+			return base.FallDamage.MaxFallHeight;
 		}
 		set
 		{
@@ -103,8 +101,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float deathVelocityThreshold = base.FallDamage.DeathVelocityThreshold;
-			return deathVelocityThreshold;
+			return base.FallDamage.DeathVelocityThreshold;
 		}
 		set
 		{
@@ -117,8 +114,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float attackFrequency = base.Attacker.AttackFrequency;
-			return attackFrequency;
+			return base.Attacker.AttackFrequency;
 		}
 		set
 		{
@@ -131,8 +127,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			bool hitMultipleTargets = base.Attacker.HitMultipleTargets;
-			return hitMultipleTargets;
+			return base.Attacker.HitMultipleTargets;
 		}
 		set
 		{
@@ -145,8 +140,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			int maxTargets = base.Attacker.MaxTargets;
-			return maxTargets;
+			return base.Attacker.MaxTargets;
 		}
 		set
 		{
@@ -169,8 +163,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float vision = VisionCone.Distance;
-			return vision;
+			return VisionCone.Distance;
 		}
 		set
 		{
@@ -183,8 +176,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float attackRange = base.Attacker.AttackRange;
-			return attackRange;
+			return base.Attacker.AttackRange;
 		}
 		set
 		{
@@ -197,8 +189,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float aimRange = base.Attacker.AimRange;
-			return aimRange;
+			return base.Attacker.AimRange;
 		}
 		set
 		{
@@ -211,8 +202,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float damage = base.Attacker.Damage;
-			return damage;
+			return base.Attacker.Damage;
 		}
 		set
 		{
@@ -225,8 +215,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			DamageType damageType = base.Attacker.DamageType;
-			return damageType;
+			return base.Attacker.DamageType;
 		}
 		set
 		{
@@ -239,8 +228,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float damageRange = base.Attacker.DamageRange;
-			return damageRange;
+			return base.Attacker.DamageRange;
 		}
 		set
 		{
@@ -253,8 +241,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			float nextTargetsDamageMultiplier = base.Attacker.NextTargetsDamageMultiplier;
-			return nextTargetsDamageMultiplier;
+			return base.Attacker.NextTargetsDamageMultiplier;
 		}
 		set
 		{
@@ -267,8 +254,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 	{
 		get
 		{
-			Voice voice = this.Patroller.Voice;
-			return voice;
+			return this.Patroller.Voice;
 		}
 		set
 		{
@@ -308,8 +294,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 		// the base character state and clear the human-only fields.
 		ResetHumanBehaviour reset = new ResetHumanBehaviour();
 		reset.Save(this);
-		IResetComponent<BaseComponent> item = reset;
-		return item;
+		return reset;
 	}
 
     /// <summary>
