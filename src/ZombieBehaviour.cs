@@ -67,8 +67,8 @@ public class ZombieBehaviour : CharacterBehaviour
 	}
 
 	private static readonly int InvisibleLayer = Layer.IgnoreCharacters.ToLayer();
-	private static readonly int HumanLayerMask = Layer.Human.ToLayer();
-	private static readonly int WorldEnemyLayerMask = Layer.WorldEnemy.ToLayer();
+	private static readonly int HumanLayer = Layer.Human.ToLayer();
+	private static readonly int WorldEnemyLayer = Layer.WorldEnemy.ToLayer();
 
 	protected int DefaultLayer;
 
@@ -376,9 +376,8 @@ public class ZombieBehaviour : CharacterBehaviour
 				Tag tags = target.GetTags();
 				bool isEnemy = tags.HasAny(EnemyTag);
 				bool isRunning = Mutation.EffectType == MutationType.Run;
-				// Runners close in at Sprint, others at Run. The cast is redundant since both
-				// branches are already MoveSpeed.
-				MoveSpeed targSpeed = (MoveSpeed)(isRunning ? MoveSpeed.Sprint : MoveSpeed.Run);
+				// Runners close in at Sprint, others at Run.
+				MoveSpeed targSpeed = isRunning ? MoveSpeed.Sprint : MoveSpeed.Run;
 				if(isEnemy)
 				{
 					// Targets tagged IgnoreAttack are not attacked: a non-running zombie charges
@@ -451,13 +450,13 @@ public class ZombieBehaviour : CharacterBehaviour
 		if(IgnoreCloseHumans)
 		{
 			EnableSenses(false);
-			StaticTrigger.Layers = StaticTrigger.Layers.RemoveLayer(HumanLayerMask);
-			StaticTrigger.Layers = StaticTrigger.Layers.RemoveLayer(WorldEnemyLayerMask);
+			StaticTrigger.Layers = StaticTrigger.Layers.RemoveLayer(HumanLayer);
+			StaticTrigger.Layers = StaticTrigger.Layers.RemoveLayer(WorldEnemyLayer);
 		}
 		else
 		{
-			StaticTrigger.Layers = StaticTrigger.Layers.AddLayer(HumanLayerMask);
-			StaticTrigger.Layers = StaticTrigger.Layers.AddLayer(WorldEnemyLayerMask);
+			StaticTrigger.Layers = StaticTrigger.Layers.AddLayer(HumanLayer);
+			StaticTrigger.Layers = StaticTrigger.Layers.AddLayer(WorldEnemyLayer);
 		}
 
 		// Remember the layer before it may be switched to the invisible layer below, so OnWakeUp
@@ -499,7 +498,7 @@ public class ZombieBehaviour : CharacterBehaviour
 
 			gameObject.layer = DefaultLayer;
 
-			TagsExtentions.RemoveTags(gameObject, Tag.StaticCharacter);
+			gameObject.RemoveTags(Tag.StaticCharacter);
 			StaticTrigger.gameObject.SetActive(false);
 			if(!StaticVisible)
 			{
@@ -657,10 +656,9 @@ public class ZombieBehaviour : CharacterBehaviour
 		bool isEnemy = target.GetTags().HasAny(EnemyTag);
 		// Lunge only for a runner that is not decelerating, faces an enemy, and is farther than
 		// DefaultAttackRange + 0.2 from it.
-		bool shouldSprint = !Decelerating && Mutation.EffectType == MutationType.Run && isEnemy
+		return !Decelerating && Mutation.EffectType == MutationType.Run && isEnemy
 			&& Attacker.IsInFront(Attacker.Target)
 			&& !DetectionHelper.ObjectInRange(transform.position, Attacker.Target, DefaultAttackRange + 0.2f, includeZBounds: true);
-		return shouldSprint;
 	}
 
 	public override void OnAttackHit()
@@ -828,7 +826,7 @@ public class ZombieBehaviour : CharacterBehaviour
 				if (!Attacker.HasTarget())
 				{
 					// A stuck zombie with no target turns back, at Walk if decelerating.
-					Mover.Move(Vectors.Invert(Mover.Orientation), Decelerating ? MoveSpeed.Walk : DefaultSpeed, false);
+					Mover.Move(Mover.Orientation.Invert(), Decelerating ? MoveSpeed.Walk : DefaultSpeed, false);
 				}
 			}
 		}
