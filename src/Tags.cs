@@ -29,7 +29,7 @@ public class Tags : MonoBehaviour
 	}
 }
 
-public static class TagsExtentions
+public static class TagsExtensions
 {
 	public static Tag GetTags(this Component component)
 	{

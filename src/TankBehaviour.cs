@@ -10,7 +10,7 @@ public class TankBehaviour : ZombieBehaviour
     [NonSerialized] private GameObject dashBreaker;
     protected TankAnimationController TankAnimation;
     private Timer dashTimer;
-    private static LayerMask walls = (LayerMask)(1 << 15);
+    private static LayerMask walls = 1 << 15;
 
     [SerializeInEditorAttribute("Enable if default sprint Tank", true)]
     public bool TankCantRun { get; private set; }
@@ -61,10 +61,10 @@ public class TankBehaviour : ZombieBehaviour
         var right = transform.TransformDirection(Vector3.right);
         var rayOrigin = transform.position - right;
 #pragma warning disable S1067
-        if (IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * 0.5f), right)
-            || IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * 1.5f), right)
-            || IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * 2.5f), right)
-            || IsStuckDestructible((Vector2) (rayOrigin + Vector3.up * 3.5f), right))
+        if (IsStuckDestructible(rayOrigin + Vector3.up * 0.5f, right)
+            || IsStuckDestructible(rayOrigin + Vector3.up * 1.5f, right)
+            || IsStuckDestructible(rayOrigin + Vector3.up * 2.5f, right)
+            || IsStuckDestructible(rayOrigin + Vector3.up * 3.5f, right))
 #pragma warning restore S1067
         {
             // The tank targets itself while blocked by a destructible tile. OnTargetAcquired and
@@ -310,8 +310,8 @@ public class TankBehaviour : ZombieBehaviour
 #pragma warning disable S3878
             // The cast starts 1.2 units up and reaches 1.5 down, so it finds ground up to 0.3
             // below the feet. The tank snaps onto that point after the step.
-            var groundHit = Physics2D.RaycastNonAlloc((Vector2) (transform.position + Vector3.up * 1.2f),
-                Vector2.down, DetectionHelper.CastCheck, 1.5f, (int)Mover.GroundLayers) > 0;
+            var groundHit = Physics2D.RaycastNonAlloc(transform.position + Vector3.up * 1.2f,
+                Vector2.down, DetectionHelper.CastCheck, 1.5f, Mover.GroundLayers) > 0;
 #pragma warning restore S3878
             if (groundHit)
                 transform.position = DetectionHelper.CastCheck[0].point;
